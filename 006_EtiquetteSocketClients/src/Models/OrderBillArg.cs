@@ -1,0 +1,18 @@
+using System;
+
+using Newtonsoft.Json;
+
+namespace EtiquetteSocketClients.Models
+{
+  /// <summary>
+  /// Данные для события.
+  /// </summary>
+  public class OrderBillArg : BaseArg
+  {
+    /// <summary>
+    /// Id заказа.
+    /// </summary>
+    [JsonProperty("OrderId")]
+    public Guid OrderId { get; set; }
+  }
+}
