@@ -75,7 +75,7 @@ namespace LogManager
         }
 
         /// <summary>
-        /// Builds a new logger on every call, so a change to IsEnabledExtendedLogging or Server
+        /// Builds a new logger on every call, so a change to EnableAdvancedLogging or Server
         /// takes effect on the next message. The cost is one sink setup per message.
         /// </summary>
         private Serilog.Core.Logger GetSerilogLogger()
@@ -86,7 +86,7 @@ namespace LogManager
 
             // With extended logging off, no sinks are added and the returned logger discards
             // everything.
-            if (localConfig.IsEnabledExtendedLogging)
+            if (localConfig.EnableAdvancedLogging)
             {
                 logConfiguration.Enrich.WithProperty(ProjectPropertyName, "iiko-Etiquette")
                     .Enrich.WithProperty(SourcePropertyName, "plugin")
@@ -94,7 +94,7 @@ namespace LogManager
                     .Enrich.WithProperty(ReleaseTypePropertyName, "dev")
                     .Enrich.WithProperty(ModuleNamePropertyName, this.ModuleName)
                     .Enrich.WithProperty(EtiquetteServerPropertyName, EtiquetteConfig.Server)
-                    .WriteTo.Http(@"https://logs.example")
+                    .WriteTo.Http(@"https://logs.example", queueLimitBytes: null)
                     .WriteTo.Sentry(o =>
                     {
                         o.Dsn = "https://PUBLIC_KEY@sentry.example/PROJECT_ID";

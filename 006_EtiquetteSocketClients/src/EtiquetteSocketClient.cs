@@ -150,7 +150,7 @@ namespace EtiquetteSocketClients
     /// </summary>
     /// <param name="list"></param>
     /// <param name="transactionId">Id транзакции.</param>
-    public void SendTables(List<RestaurantSection> list, Guid? transactionId = null)
+    public void SendTables(List<RestaurantSection> list, Guid? transactionId = null, bool success = true, string error = null)
     {
       // Every outgoing reply goes as one "message" event; Method tells the server which kind of
       // update is carried.
@@ -160,9 +160,9 @@ namespace EtiquetteSocketClients
         Id = Guid.NewGuid(),
         Action = "IikoPlugin",
         Method = "updateListOfTables",
-        Success = true,
-        Result = true,
-        Message = "",
+        Success = success,
+        Result = success,
+        Message = error ?? "",
         Args = new List<object>
         {
           new
@@ -184,7 +184,7 @@ namespace EtiquetteSocketClients
     /// </summary>
     /// <param name="employees"></param>
     /// <param name="transactionId">Id транзакции.</param>
-    public void SendEmployees(List<User> employees, Guid? transactionId = null)
+    public void SendEmployees(List<User> employees, Guid? transactionId = null, bool success = true, string error = null)
     {
       var message = new MessageInfo
       {
@@ -192,9 +192,9 @@ namespace EtiquetteSocketClients
         Id = Guid.NewGuid(),
         Action = "IikoPlugin",
         Method = "updateListOfEmployees",
-        Success = true,
-        Result = true,
-        Message = "",
+        Success = success,
+        Result = success,
+        Message = error ?? "",
         Args = new List<object>
         {
           new
@@ -212,7 +212,7 @@ namespace EtiquetteSocketClients
     /// </summary>
     /// <param name="products">Список товаров.</param>
     /// <param name="transactionId">Id транзакции.</param>
-    public void SendProducts(List<Product> products, Guid? transactionId = null)
+    public void SendProducts(List<Product> products, Guid? transactionId = null, bool success = true, string error = null)
     {
       var message = new MessageInfo
       {
@@ -220,9 +220,9 @@ namespace EtiquetteSocketClients
         Id = Guid.NewGuid(),
         Action = "IikoPlugin",
         Method = "updateListOfProducts",
-        Success = true,
-        Result = true,
-        Message = "",
+        Success = success,
+        Result = success,
+        Message = error ?? "",
         Args = new List<object>
         {
           new
@@ -242,8 +242,8 @@ namespace EtiquetteSocketClients
     /// <param name="dateTime">Дата и время события.</param>
     /// <param name="transactionId">Id транзакции.</param>
     /// <param name="success">Результат выполнения операции.</param>
-    /// <param name="msg">Сообщение для отправки в интерфес.</param>
-    public void SendOrder(string order, DateTimeOffset dateTime, Guid? transactionId, bool success, string msg)
+    /// <param name="error">Сообщение для отправки в интерфес.</param>
+    public void SendOrder(string orderJson, DateTimeOffset dateTimeOffset, Guid? transactionId, bool success = true, string error = null)
     {
       var message = new MessageInfo
       {
@@ -253,18 +253,18 @@ namespace EtiquetteSocketClients
         Method = "updateOrder",
         Success = success,
         Result = success,
-        Message = msg,
+        Message = error,
         Args = new List<object>
         {
           new
           {
             // The string is parsed back into a JSON tree so the order is sent as a nested object
             // and not as an escaped string.
-            order = JsonConvert.DeserializeObject<object>(order),
-            dateTime,
+            order = JsonConvert.DeserializeObject<object>(orderJson),
+            dateTime = dateTimeOffset,
             transactionId,
             success,
-            msg,
+            msg = error,
           }
         }.AsReadOnly()
       };
@@ -278,8 +278,8 @@ namespace EtiquetteSocketClients
     /// <param name="dateTime">Дата и время события.</param>
     /// <param name="transactionId">Id транзакции.</param>
     /// <param name="success">Результат выполнения операции.</param>
-    /// <param name="msg">Сообщение для отправки в интерфес.</param>
-    public void SendOrder(IOrder order, DateTimeOffset dateTime, Guid? transactionId, bool success, string msg)
+    /// <param name="error">Сообщение для отправки в интерфес.</param>
+    public void SendOrder(IOrder order, DateTimeOffset dateTime, Guid? transactionId, bool success = true, string error = null)
     {
       // Reference loops in the order graph are skipped and not thrown, and nulls are kept so every
       // field appears in the payload.
@@ -291,7 +291,7 @@ namespace EtiquetteSocketClients
         PreserveReferencesHandling = PreserveReferencesHandling.None,
         ObjectCreationHandling = ObjectCreationHandling.Replace
       };
-      SendOrder(JsonConvert.SerializeObject(order, settings), dateTime, transactionId, success, msg);
+      SendOrder(JsonConvert.SerializeObject(order, settings), dateTime, transactionId, success, error);
     }
 
     #endregion

@@ -79,19 +79,19 @@ namespace EtiquetteSocketClients
         /// Отправить список сотрудников
         /// </summary>
         /// <param name="employees">Список сотрудников</param>
-        void SendEmployees(List<User> employees, Guid? transactionId = null);
+        void SendEmployees(List<User> employees, Guid? transactionId = null, bool success = true, string error = null);
 
         /// <summary>
         /// Отправить список блюд
         /// </summary>
         /// <param name="products">Список блюд</param>
-        void SendProducts(List<Product> products, Guid? transactionId = null);
+        void SendProducts(List<Product> products, Guid? transactionId = null, bool success = true, string error = null);
 
         /// <summary>
         /// Отправить список столов
         /// </summary>
         /// <param name="list">Список столов</param>
-        void SendTables(List<RestaurantSection> list, Guid? transactionId = null);
+        void SendTables(List<RestaurantSection> list, Guid? transactionId = null, bool success = true, string error = null);
 
         /// <summary>
         /// Отправить заказ
@@ -99,14 +99,14 @@ namespace EtiquetteSocketClients
         /// <param name="order">Заказ</param>
         /// <param name="dateTime">Дата и время</param>
         /// <param name="transactionId">Идентификатор транзакции</param>
-        void SendOrder(IOrder order, DateTimeOffset dateTime, Guid? transactionId, bool success, string msg);
+        void SendOrder(IOrder order, DateTimeOffset dateTime, Guid? transactionId, bool success = true, string error = null);
 
         /// <summary>
         /// Отправить заказ
         /// </summary>
-        /// <param name="order">Заказ</param>
-        /// <param name="dateTime">Дата и время</param>
+        /// <param name="orderJson">Заказ</param>
+        /// <param name="dateTimeOffset">Дата и время</param>
         /// <param name="transactionId">Идентификатор транзакции</param>
-        void SendOrder(string order, DateTimeOffset dateTime, Guid? transactionId, bool success, string msg);
+        void SendOrder(string orderJson, DateTimeOffset dateTimeOffset, Guid? transactionId, bool success = true, string error = null);
     }
 }

@@ -50,7 +50,7 @@ namespace EventHandler
         /// <summary>
         /// Очередь с закрытием заказов доставки
         /// </summary>
-        private ICachedQueue<DeliveryCloseData> DeliveryCloseCachedQueue => CacheDIController.Get<ICachedQueue<DeliveryCloseData>>();
+        private CacheManager.CachedQueues.ICachedQueue<DeliveryCloseData> DeliveryCloseCachedQueue => CacheDIController.Get<CacheManager.CachedQueues.ICachedQueue<DeliveryCloseData>>();
         #endregion
         
         
@@ -118,13 +118,13 @@ namespace EventHandler
             
             // Pickup and courier orders follow separate rule sets. Orders of any other service
             // type fall through and are ignored.
-            if (deliveryOrder.OrderType.OrderServiceType == Resto.Front.Api.Data.Organization.OrderServiceTypes.SelfDelivery)
+            if (deliveryOrder.OrderType.OrderServiceType == Resto.Front.Api.Data.Organization.OrderServiceTypes.DeliveryPickUp)
             {
                 SelfDeliveryOrderHandle(deliveryOrder);
                 return;
             }
             
-            if (deliveryOrder.OrderType.OrderServiceType == Resto.Front.Api.Data.Organization.OrderServiceTypes.CourierDelivery)
+            if (deliveryOrder.OrderType.OrderServiceType == Resto.Front.Api.Data.Organization.OrderServiceTypes.DeliveryByCourier)
             {
                 CourierDeliveryOrderHandle(deliveryOrder);
             }

@@ -19,7 +19,6 @@ namespace EventHandler
     using System.Reactive.Disposables;
     using CacheManager;
     using CacheManager.Models;
-    using EventHandler.Enums;
     using EventHandler.Helpers;
     using EventHandler.Models;
     using Ninject;
@@ -158,20 +157,20 @@ namespace EventHandler
                         Price = item.Price,
                         TaxPercent = item.TaxPercent,
                         Type = item.Type,
-                        Category = item.Category == null
+                        ProductCategory = item.Category == null
                             ? null
                             : new ProductCategory
                             {
                                 Id = item.Category.Id,
                                 Name = item.Category?.Name,
                             },
-                        Scale = item.Scale == null
+                        ProductScale = item.Scale == null
                             ? null
                             : new ProductScale
                             {
                                 Id = item.Scale.Id,
                                 Name = item.Scale.Name,
-                                DefaultSize = item.Scale.DefaultSize == null
+                                DefaultSizeObject = item.Scale.DefaultSize == null
                                     ? null
                                     : new ProductSize
                                     {

@@ -52,7 +52,7 @@ namespace EventHandler
         /// <summary>
         /// Очередь с закрытием заказов доставки
         /// </summary>
-        private ICachedQueue<DeliveryCloseData> DeliveryCloseCachedQueue => CacheDIController.Get<ICachedQueue<DeliveryCloseData>>();
+        private CacheManager.CachedQueues.ICachedQueue<DeliveryCloseData> DeliveryCloseCachedQueue => CacheDIController.Get<CacheManager.CachedQueues.ICachedQueue<DeliveryCloseData>>();
         #endregion
         
         
@@ -95,13 +95,13 @@ namespace EventHandler
                 throw new ArgumentNullException(nameof(deliveryOrder));
             }
             
-            if (deliveryOrder.OrderType.OrderServiceType == Resto.Front.Api.Data.Organization.OrderServiceTypes.SelfDelivery)
+            if (deliveryOrder.OrderType.OrderServiceType == Resto.Front.Api.Data.Organization.OrderServiceTypes.DeliveryPickUp)
             {
                 SelfDeliveryOrderHandle(deliveryOrder);
                 return;
             }
             
-            if (deliveryOrder.OrderType.OrderServiceType == Resto.Front.Api.Data.Organization.OrderServiceTypes.CourierDelivery)
+            if (deliveryOrder.OrderType.OrderServiceType == Resto.Front.Api.Data.Organization.OrderServiceTypes.DeliveryByCourier)
             {
                 CourierDeliveryOrderHandle(deliveryOrder);
             }

@@ -40,7 +40,7 @@ namespace EventHandler
         /// <summary>
         /// Очередь с закрытием заказов доставки
         /// </summary>
-        private ICachedQueue<DeliveryCloseData> DeliveryCloseCachedQueue => CacheDIController.Get<ICachedQueue<DeliveryCloseData>>();
+        private CacheManager.CachedQueues.ICachedQueue<DeliveryCloseData> DeliveryCloseCachedQueue => CacheDIController.Get<CacheManager.CachedQueues.ICachedQueue<DeliveryCloseData>>();
         #endregion
 
         /// <summary>
@@ -108,7 +108,7 @@ namespace EventHandler
                     // one has no type dispatch.
                     OperationService
                         .GetDeliveryOrders(false)
-                        .Where(item => item.OrderType.OrderServiceType == OrderServiceTypes.CourierDelivery)
+                        .Where(item => item.OrderType.OrderServiceType == OrderServiceTypes.DeliveryByCourier)
                         .Where(item => item.Status != OrderStatus.Closed)
                         .Where(item => item.IsPaid())
                         .ToList()
@@ -126,7 +126,7 @@ namespace EventHandler
                 {
                     OperationService
                         .GetDeliveryOrders(false)
-                        .Where(item => item.OrderType.OrderServiceType == OrderServiceTypes.SelfDelivery)
+                        .Where(item => item.OrderType.OrderServiceType == OrderServiceTypes.DeliveryPickUp)
                         .Where(item => item.Status != OrderStatus.Closed)
                         .Where(item => item.IsPaid())
                         .ToList()

@@ -2,7 +2,6 @@ using Ninject.Modules;
 using Resto.Front.Api;
 using RestSharp;
 using Ninject.Activation;
-using NinjectKernel.DIModules.Models;
 using NinjectKernel.Wrappers;
 
 namespace NinjectKernel.DIModules
@@ -47,6 +46,18 @@ namespace NinjectKernel.DIModules
         catch (System.InvalidOperationException)
         {
           return new NonContextNotificationService();
+        }
+      });
+
+      Bind<IPluginIntegrationService>().ToMethod(context =>
+      {
+        try
+        {
+          return PluginContext.Integration;
+        }
+        catch (System.InvalidOperationException)
+        {
+          return new NonContextPluginIntegrationService();
         }
       });
 

@@ -23,7 +23,7 @@ namespace Workers
     {
         private ICredentials Сredentials => OperationService.GetCredentials();
         private IOperationService OperationService => PluginDIController.Get<IOperationService>();
-        private ICachedQueue<DeliveryCloseData> DeliveryCloseCachedQueue => CacheDIController.Get<ICachedQueue<DeliveryCloseData>>();
+        private CacheManager.CachedQueues.ICachedQueue<DeliveryCloseData> DeliveryCloseCachedQueue => CacheDIController.Get<CacheManager.CachedQueues.ICachedQueue<DeliveryCloseData>>();
 
         /// <summary>
         /// The base runs Elapsed every 100 ms, so at most about ten orders are handled per second.

@@ -1,9 +1,11 @@
 using CacheManager;
+using CacheManager.Models;
 using CacheManager.Queues;
 using CacheManager.Queues.Models;
 using EtiquetteSocketClients;
 using Ninject;
 using NinjectKernel;
+using PluginKernel;
 using Resto.Front.Api;
 
 using System;

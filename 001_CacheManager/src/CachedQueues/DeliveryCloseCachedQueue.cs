@@ -2,7 +2,7 @@ using CacheManager.CachedQueues.Models;
 
 namespace CacheManager.CachedQueues
 {
-    public class DeliveryCloseCachedQueue : BaseCachedQueue<DeliveryCloseData>
+    public class DeliveryCloseCachedQueue : BaseCachedQueue<DeliveryCloseData>, ICachedQueue<DeliveryCloseData>
     {
         /// <summary>
         /// The class name doubles as the cache region, so renaming the class orphans any items
@@ -11,8 +11,8 @@ namespace CacheManager.CachedQueues
         public override string ModuleName => nameof(DeliveryCloseCachedQueue);
 
         /// <summary>
-        /// This hides the base Enqueue rather than overriding it; calls through ICachedQueue or the
-        /// base type skip the duplicate check.
+        /// This hides the base Enqueue; the class implements ICachedQueue again so calls through the
+        /// interface reach it too. Calls through the base type skip the duplicate check.
         /// </summary>
         public void Enqueue(DeliveryCloseData value)
         {

@@ -1,3 +1,5 @@
+using CacheManager.CachedQueues;
+using CacheManager.CachedQueues.Models;
 using CacheManager.Queues;
 using Ninject.Modules;
 using Resto.Front.Api;
@@ -11,6 +13,9 @@ namespace CacheManager.DIModules
             // Transient binding: each resolve creates a new queue, and they all share one
             // persisted region.
             this.Bind<IUpdateOrderQueue>().To<UpdateOrderQueue>();
+
+            this.Bind<ICache>().To<Cache>();
+            this.Bind<CachedQueues.ICachedQueue<DeliveryCloseData>>().To<DeliveryCloseCachedQueue>();
 
             // The folder is taken from the plugin host when each builder is resolved, so the host
             // must be initialized first.

@@ -13,6 +13,10 @@ namespace ConfigManager.DIModules
             Bind<IPluginConfig>()
                 .ToMethod(context => ConfigLoader.PluginConfigLoad())
                 .InSingletonScope();
+
+            Bind<IEtiquetteConfig>()
+                .ToMethod(context => ConfigLoader.EtiquetteConfigLoad())
+                .InSingletonScope();
         }
     }
 }

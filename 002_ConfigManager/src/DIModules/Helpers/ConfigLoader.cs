@@ -1,5 +1,6 @@
 using ConfigManager.DIModules.Helpers.Extensions;
 using ConfigManager.Models;
+using NinjectKernel;
 using Resto.Front.Api;
 using System;
 using System.IO;
@@ -18,6 +19,23 @@ namespace ConfigManager.DIModules.Helpers
         /// Конфиг плагина по умолчанию
         /// </summary>
         public const string DefaultConfigFileName = "default_config.xml";
+
+        /// <summary>
+        /// Адрес и токен сервера Etiquette
+        /// </summary>
+        public const string EtiquetteConfigFileName = "etiquette_config.json";
+
+        /// <summary>
+        /// Загружает настройки подключения к серверу Etiquette; без файла они пусты
+        /// </summary>
+        public static IEtiquetteConfig EtiquetteConfigLoad()
+        {
+            var configsDirectory = PluginDIController.Get<IPluginIntegrationService>().GetConfigsDirectoryPath();
+            var fileName = Path.Combine(configsDirectory, EtiquetteConfigFileName);
+
+            return (File.Exists(fileName) ? File.ReadAllText(fileName).GetObjectFromJson<EtiquetteConfig>() : null)
+                ?? new EtiquetteConfig();
+        }
 
         /// <summary>
         /// Загружает конфигурацию

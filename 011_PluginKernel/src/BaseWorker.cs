@@ -3,7 +3,7 @@ using LogManager;
 using System;
 using System.Timers;
 
-namespace Workers
+namespace PluginKernel
 {
     /// <summary>
     /// Базовый класс для профиля выгрузки
