@@ -62,10 +62,13 @@ namespace EtiquettePlugin
 				Logger.Info( "Starting..." );
 
 				var composite = new CompositeDisposable ();
-				composite.Add( EtiquettePaymentProcessor.Register() );
+				composite.Add( EtiquettePaymentProcessor.Register() ?? Disposable.Empty );
 				composite.Add( new WorkerInitializer() );
 				composite.Add( new EtiquetteEventsHandler() );
 				composite.Add( new OrderChangeEventsHandler() );
+				composite.Add( new OrderChangeHandler() );
+				composite.Add( new CafeSessionChangeHandler() );
+				composite.Add( new TimeChangeHandler() );
 
 				composite.Add( PluginContext.Operations.AddButtonToPluginsMenu( "Инициировать зпарос обновления столов", RequestTablesUpdate ) );
 				composite.Add( PluginContext.Operations.AddButtonToPluginsMenu( "Инициировать добавления позиции из заказа", AddOrderItem ) );

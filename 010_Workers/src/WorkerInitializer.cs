@@ -26,7 +26,7 @@ namespace Workers
         public WorkerInitializer()
         {
             Logger = LogDIController.GetLogger("WorkerInitializer");
-            // The worker is created with isRun true, so it starts ticking as soon as this object
+            // The workers are created with isRun true, so they start ticking as soon as this object
             // is built.
             Initialize();    
         }
@@ -45,6 +45,7 @@ namespace Workers
             _subscriptions = new CompositeDisposable
             {
                 new UpdateOrderWorker(isRun: true),
+                new DeliveryCloseWorker(isRun: true),
             };
         }
 
