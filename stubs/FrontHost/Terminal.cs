@@ -320,12 +320,7 @@ namespace FrontHost
             return drafts;
         }
 
-        private Order ChangeOne(Guid orderId, Action<Order> apply)
-        {
-            var changed = Change(draft => apply(draft(orderId)));
-            Notify(changed);
-            return changed[0];
-        }
+        private void ChangeOne(Guid orderId, Action<Order> apply) => Notify(Change(draft => apply(draft(orderId))));
 
         private void Notify(IEnumerable<Order> changed)
         {

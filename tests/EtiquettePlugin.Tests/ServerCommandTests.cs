@@ -9,25 +9,8 @@ using Resto.Front.Api.Data.Orders;
 namespace EtiquettePlugin.Tests
 {
     [TestFixture, NonParallelizable]
-    public class ServerCommandTests
+    public class ServerCommandTests : StartedPluginFixture
     {
-        private EtiquetteServer _server;
-        private Terminal _terminal;
-
-        [SetUp]
-        public void SetUp()
-        {
-            _server = new EtiquetteServer();
-            _terminal = TestTerminal.Start(_server);
-        }
-
-        [TearDown]
-        public void TearDown()
-        {
-            _terminal.Dispose();
-            _server.Dispose();
-        }
-
         private JObject Reply(Guid transactionId)
             => (JObject)_server.TakeMessage("updateOrder", message => (Guid?)message["args"][0]["transactionId"] == transactionId)["args"][0];
 

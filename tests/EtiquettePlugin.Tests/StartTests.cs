@@ -49,25 +49,8 @@ namespace EtiquettePlugin.Tests
     }
 
     [TestFixture, NonParallelizable]
-    public class MenuButtonTests
+    public class MenuButtonTests : StartedPluginFixture
     {
-        private EtiquetteServer _server;
-        private Terminal _terminal;
-
-        [SetUp]
-        public void SetUp()
-        {
-            _server = new EtiquetteServer();
-            _terminal = TestTerminal.Start(_server);
-        }
-
-        [TearDown]
-        public void TearDown()
-        {
-            _terminal.Dispose();
-            _server.Dispose();
-        }
-
         private string Position(Resto.Front.Api.Data.Common.IEntity entity, System.Collections.Generic.IEnumerable<Resto.Front.Api.Data.Common.IEntity> listed)
             => (listed.ToList().FindIndex(item => item.Id == entity.Id) + 1).ToString();
 

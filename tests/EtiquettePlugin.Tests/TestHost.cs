@@ -44,12 +44,6 @@ namespace EtiquettePlugin.Tests
 
         public int Port { get; }
 
-        /// <summary>Every JSON line the server printed for a received event, so far.</summary>
-        public IReadOnlyList<JObject> Events
-        {
-            get { lock (_lines) return _lines.Where(line => line.StartsWith("{")).Select(JObject.Parse).ToList(); }
-        }
-
         /// <summary>Waits for a printed line that matches, and takes it so it matches only once.</summary>
         public string Take(Func<string, bool> match, int seconds = 20)
         {
@@ -79,7 +73,7 @@ namespace EtiquettePlugin.Tests
             return (JObject)JObject.Parse(line)["args"][0];
         }
 
-        public static bool IsMessage(JObject printed, string method, Func<JObject, bool> match = null)
+        private static bool IsMessage(JObject printed, string method, Func<JObject, bool> match)
             => (string)printed["event"] == "message" && (string)printed["args"][0]["method"] == method
                && (match == null || match((JObject)printed["args"][0]));
 
@@ -95,6 +89,27 @@ namespace EtiquettePlugin.Tests
             if (!_process.HasExited)
                 _process.Kill();
             _process.Dispose();
+        }
+    }
+
+    /// <summary>A fixture whose every test runs against a fresh server and a terminal with the plug-in started.</summary>
+    public abstract class StartedPluginFixture
+    {
+        protected EtiquetteServer _server;
+        protected Terminal _terminal;
+
+        [SetUp]
+        public void StartPlugin()
+        {
+            _server = new EtiquetteServer();
+            _terminal = TestTerminal.Start(_server);
+        }
+
+        [TearDown]
+        public void StopPlugin()
+        {
+            _terminal.Dispose();
+            _server.Dispose();
         }
     }
 
