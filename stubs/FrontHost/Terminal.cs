@@ -38,6 +38,7 @@ namespace FrontHost
         private readonly Restaurant restaurant;
         private readonly string configsDirectory;
         private readonly string dataDirectory;
+        private readonly string revisionFile;
         private readonly List<MenuButton> buttons = new List<MenuButton>();
         private readonly List<string> errorMessages = new List<string>();
         private readonly List<IFrontPlugin> plugins = new List<IFrontPlugin>();
@@ -56,9 +57,12 @@ namespace FrontHost
             ApplicationVersion = restaurant.ApplicationVersion;
             configsDirectory = Directory.CreateDirectory(Path.Combine(baseDirectory, "configs")).FullName;
             dataDirectory = Directory.CreateDirectory(Path.Combine(baseDirectory, "data")).FullName;
+            // A terminal's revision counter only rises, across restarts too: it goes on from the last one given out.
+            revisionFile = Path.Combine(dataDirectory, "terminal_revision.txt");
+            if (File.Exists(revisionFile)) revision = int.Parse(File.ReadAllText(revisionFile), CultureInfo.InvariantCulture);
             foreach (var order in restaurant.Orders)
             {
-                order.Revision = ++revision;
+                order.Revision = NextRevision();
             }
         }
 
@@ -313,11 +317,17 @@ namespace FrontHost
                 apply(Draft);
                 foreach (var draft in drafts)
                 {
-                    draft.Revision = ++revision;
+                    draft.Revision = NextRevision();
                     restaurant.Orders[restaurant.Orders.FindIndex(order => order.Id == draft.Id)] = draft;
                 }
             }
             return drafts;
+        }
+
+        private int NextRevision()
+        {
+            File.WriteAllText(revisionFile, (++revision).ToString(CultureInfo.InvariantCulture));
+            return revision;
         }
 
         private void ChangeOne(Guid orderId, Action<Order> apply) => Notify(Change(draft => apply(draft(orderId))));
