@@ -62,8 +62,9 @@ namespace FrontHost
             if (File.Exists(revisionFile)) revision = int.Parse(File.ReadAllText(revisionFile), CultureInfo.InvariantCulture);
             foreach (var order in restaurant.Orders)
             {
-                order.Revision = NextRevision();
+                order.Revision = ++revision;
             }
+            SaveRevision();
         }
 
         public string ApplicationVersion { get; set; }
@@ -317,18 +318,15 @@ namespace FrontHost
                 apply(Draft);
                 foreach (var draft in drafts)
                 {
-                    draft.Revision = NextRevision();
+                    draft.Revision = ++revision;
                     restaurant.Orders[restaurant.Orders.FindIndex(order => order.Id == draft.Id)] = draft;
                 }
+                SaveRevision();
             }
             return drafts;
         }
 
-        private int NextRevision()
-        {
-            File.WriteAllText(revisionFile, (++revision).ToString(CultureInfo.InvariantCulture));
-            return revision;
-        }
+        private void SaveRevision() => File.WriteAllText(revisionFile, revision.ToString(CultureInfo.InvariantCulture));
 
         private void ChangeOne(Guid orderId, Action<Order> apply) => Notify(Change(draft => apply(draft(orderId))));
 
