@@ -38,7 +38,6 @@ namespace Workers
             var moneyCloseData = DeliveryCloseCachedQueue.Dequeue();
             if (moneyCloseData == null) 
             {
-                DeliveryCloseCachedQueue.Dequeue();
                 return;
             }
             IDeliveryOrder deliveryOrder = null;
