@@ -140,6 +140,13 @@ namespace EtiquettePlugin.Tests
             if (config != null)
                 File.WriteAllText(Path.Combine(configs, "config.xml"), config.ToXML());
 
+            // The cache library cleans a new cache folder once, in the background, and an entry written meanwhile
+            // can be taken for expired and dropped. A terminal's data folder had that clean long ago, so a test
+            // begins after it.
+            var cacheFolder = Path.Combine(baseDirectory, "data", "plugin-cache");
+            new System.Runtime.Caching.FileCache(cacheFolder, false, TimeSpan.FromDays(2));
+            WaitUntil(() => File.Exists(Path.Combine(cacheFolder, "cache.lcd")), "the cache folder's first clean");
+
             // Each terminal is a new start: the plug-in's kernels read its folders again.
             ConfigDIController.Reset();
             EtiquetteDIController.Reset();
