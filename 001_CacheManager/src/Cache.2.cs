@@ -82,8 +82,9 @@ namespace CacheManager
         {
             var keys = GetKeys(region);
             // Each value is parsed as JSON, so a region holding a non-JSON string makes the whole
-            // call throw.
+            // call throw. An expired entry reads as null and is left out.
             var res = GetFileCahe.GetValues(keys, region)
+                .Where(i => i.Value != null)
                 .ToDictionary(i => i.Key, i => JsonConvert.DeserializeObject<T>(i.Value as string));
 
             return res;

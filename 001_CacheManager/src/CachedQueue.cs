@@ -15,6 +15,10 @@ namespace CacheManager
         /// </summary>
         private ICache<T> Cache { get; set; }
 
+        private static readonly object KeyLock = new object();
+
+        private static long _lastKey;
+
         public CachedQueue(ICache<T> cache)
         {
             this.Cache = cache;
@@ -27,9 +31,10 @@ namespace CacheManager
         /// <param name="key"></param>
         public void Enqueue(T item, long? key = null)
         {
-            // Default key is the current local time in ticks, so items enqueued within one tick
-            // overwrite each other.
-            key ??= DateTime.Now.Ticks;
+            // Default key is the current local time in ticks; an item enqueued within the same
+            // clock step as the one before it gets the next tick, so it does not overwrite it.
+            lock (KeyLock)
+                key ??= _lastKey = Math.Max(DateTime.Now.Ticks, _lastKey + 1);
 
             this.Cache.Set(key.ToString(), item);
         }

@@ -121,6 +121,17 @@ namespace CacheManager.CachedQueues.Tests
                 Assert.AreEqual(Cache.GetAll<TestModel>(_testCachedQueue.ModuleName).First().Value.TestId, element.TestId);
             }
 
+            [Test(Description = "Когда в регионе остался просроченный элемент")]
+            public void WhenExpiredElementIsLeftInRegion()
+            {
+                var element = BaseCachedQueueTests.TestModel.GetRandom();
+                Cache.Set("1", BaseCachedQueueTests.TestModel.GetRandom(), _testCachedQueue.ModuleName, DateTimeOffset.Now.AddDays(-1));
+
+                _testCachedQueue.Enqueue(element);
+
+                Assert.AreEqual(element.TestId, Cache.GetAll<TestModel>(_testCachedQueue.ModuleName).Single().Value.TestId);
+            }
+
             #endregion
 
 

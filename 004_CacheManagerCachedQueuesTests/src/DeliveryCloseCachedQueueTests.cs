@@ -51,7 +51,7 @@ namespace CacheManager.CachedQueues.Tests
             [Test(Description = "Когда элемент уже был добавлен в очереди, повторно добавится в нее он не должен")]
             public void WhenElementAlreadyAddedToQueueThenElementNotAddedAgain()
             {
-                // Only OrderId is set. The same instance is enqueued six times, so the check
+                // Only OrderId is set. The same instance is enqueued seven times, so the check
                 // depends on duplicate rejection and not on how other fields compare.
                 var element = new DeliveryCloseData() { OrderId = Guid.NewGuid() };
 
@@ -61,9 +61,11 @@ namespace CacheManager.CachedQueues.Tests
                 _cachedQueue.Enqueue(element);
                 _cachedQueue.Enqueue(element);
                 _cachedQueue.Enqueue(element);
+                ((BaseCachedQueue<DeliveryCloseData>)_cachedQueue).Enqueue(element);
 
-                // After six adds, a single Dequeue must leave the queue empty. If any duplicate
-                // had been stored, Peek would return it and the null check would fail.
+                // After seven adds, the last through the base type, a single Dequeue must leave the
+                // queue empty. If any duplicate had been stored, Peek would return it and the null
+                // check would fail.
                 _cachedQueue.Dequeue();
                 Assert.Null(_cachedQueue.Peek());
             }

@@ -173,12 +173,12 @@ namespace EtiquettePlugin
 				int IndexOrder = arg.ViewManager.ShowChooserPopup( "Выбор заказа", OrderList );
 				IOrder Order = Orders[ IndexOrder ];
 
-				List<String> ProdList = Order.Items.Cast<IOrderProductItem>().Select( item => String.Format( "№{0} - {1}", item.Product.Name, item.ResultSum ) ).ToList();
+				List<String> ProdList = Order.Items.OfType<IOrderProductItem>().Select( item => String.Format( "№{0} - {1}", item.Product.Name, item.ResultSum ) ).ToList();
 
 				int IndexPosition = arg.ViewManager.ShowChooserPopup( "Выбор товара", ProdList );
 				// The items are cast and listed in the same sequence as ProdList, which keeps the
 				// chosen index aligned with the caption that was shown.
-				IProduct position = Order.Items.Cast<IOrderProductItem>().ToList()[ IndexPosition ].Product;
+				IProduct position = Order.Items.OfType<IOrderProductItem>().ToList()[ IndexPosition ].Product;
 
 				List<String> GestList = Order.Guests.Select( item => String.Format( "№{0}", item.Id ) ).ToList();
 

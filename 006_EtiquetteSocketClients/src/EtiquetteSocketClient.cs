@@ -174,8 +174,7 @@ namespace EtiquetteSocketClients
           }
         }.AsReadOnly()
       };
-      // Send waits at most five seconds and ignores the result, so a slow or failed emit is not
-      // reported to the caller.
+      // Send waits at most five seconds and throws when the emit has not completed by then.
       Send("message", message);
     }
 

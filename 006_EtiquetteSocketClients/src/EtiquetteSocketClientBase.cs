@@ -118,11 +118,14 @@ namespace EtiquetteSocketClients
       SocketClient.OnError += (sender, arg) => Logger.Error("Error: " + arg);
       SocketClient.OnReconnected += (sender, arg) => Logger.Info("Reconnected");
 
-      // If the wait runs out, the connect task keeps running; only the TimeoutException reaches
-      // the caller.
+      // If the wait runs out, the socket is disposed, so it stops connecting, and the
+      // TimeoutException reaches the caller.
       bool result = SocketClient.ConnectAsync().Wait(TimeSpan.FromSeconds(5));
       if (result == false)
+      {
+        SocketClient.Dispose();
         throw new TimeoutException("Response timed out for connect");
+      }
 
       // This one-second pause runs after every successful connect, before any handler can be
       // registered.
@@ -160,7 +163,12 @@ namespace EtiquetteSocketClients
     /// </summary>
     /// <param name="eventName">Имя события.</param>
     /// <param name="value">Данные для отправки.</param>
-    public void Send(string eventName, object value) => SendAsync(eventName, value).Wait(TimeSpan.FromSeconds(5));
+    /// <exception cref="TimeoutException">Response timed out for send.</exception>
+    public void Send(string eventName, object value)
+    {
+      if (!SendAsync(eventName, value).Wait(TimeSpan.FromSeconds(5)))
+        throw new TimeoutException("Response timed out for send");
+    }
 
     #endregion
 

@@ -75,14 +75,14 @@ namespace EventHandler
 					.Where(itme => itme.Status != OrderStatus.Paid && itme.Status != OrderStatus.Deleted && !_closedOrderIds.Contains(itme.Id))
 					.Where(item => item.Tables.Any(table => table.Id == tableId));
 
+				// Runs before the removal, so the closing order is queued with the table's
+				// transaction id even when it was the table's last open order.
+				OrderChanged(order);
+
 				// With no other open, non-banquet order left on the table, its subscription entry
 				// is removed.
 				if (!retainedOrders.Any())
 					CacheRegionsLibrary.SubscriptionTablesCache.Remove(tableId.ToString());
-
-				// Runs after the removal, so the closing order is queued with an empty transaction
-				// id when it was the table's last open order.
-				OrderChanged(order);
 
 				Logger.Info($"Order №{order.Number}:{order.Revision} closed\n" +
 					$"Remaining orders at the table: {retainedOrders.Select(item => item.Number).ToJson()}");

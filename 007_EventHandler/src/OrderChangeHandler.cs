@@ -75,7 +75,19 @@ namespace EventHandler
                 .Where(item => item.Entity.Status != OrderStatus.Closed)
                 .Where(item => item.Entity.IsPaid())
                 .Select(item => item.Entity)
-                .Subscribe(DeliveryOrderHandle)
+                .Subscribe(item =>
+                {
+                    // A failure is logged here, so it does not end the subscription and later
+                    // order changes are still handled.
+                    try
+                    {
+                        DeliveryOrderHandle(item);
+                    }
+                    catch (Exception exception)
+                    {
+                        Logger.Error(exception, exception.Message);
+                    }
+                })
             );
 
             #endregion
@@ -88,8 +100,6 @@ namespace EventHandler
         /// <exception cref="ArgumentNullException">Ошибка пустого аргумета</exception>
         private void DeliveryOrderHandle(IDeliveryOrder deliveryOrder)
         {
-            // An exception thrown inside a Subscribe callback with no error handler ends the
-            // subscription, so later order changes would no longer be handled.
             if (deliveryOrder == null)
             {
                 throw new ArgumentNullException(nameof(deliveryOrder));

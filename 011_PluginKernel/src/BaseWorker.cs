@@ -132,17 +132,21 @@ namespace PluginKernel
             try
             {
                 // While a non-parallel run is still in progress, a new tick returns at once. It is
-                // skipped, not queued.
-                if (_isParallelLocked)
+                // skipped, not queued. The check and the set are one step, so two ticks can't both
+                // pass.
+                lock (Timer)
                 {
-                    return;
-                }
+                    if (_isParallelLocked)
+                    {
+                        return;
+                    }
 
-                // With IsParallel set, the lock is never taken, so ticks may run Elapsed at the
-                // same time on different threads.
-                if (!IsParallel)
-                {
-                    _isParallelLocked = true;
+                    // With IsParallel set, the lock is never taken, so ticks may run Elapsed at the
+                    // same time on different threads.
+                    if (!IsParallel)
+                    {
+                        _isParallelLocked = true;
+                    }
                 }
 
                 Elapsed();

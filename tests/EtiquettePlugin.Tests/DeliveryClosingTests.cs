@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using CacheManager;
+using CacheManager.CachedQueues;
 using CacheManager.CachedQueues.Models;
 using ConfigManager.Models;
 using EventHandler;
@@ -68,6 +69,24 @@ namespace EtiquettePlugin.Tests
                 .Enqueue(new DeliveryCloseData { OrderId = _terminal.OrderByNumber(3).Id });
             TestTerminal.WaitUntil(() => Output.Of(_terminal).Contains("[WARN] Order 3 already closed"), "the warning is logged");
             Assert.AreEqual(OrderStatus.Closed, StatusOf(3));
+        }
+
+        [Test]
+        public void AChangeThatFailsToQueueLeavesTheRulesWorkingForLaterChanges()
+        {
+            var config = RulesOff();
+            config.DeliveryStatusCloseRule = new DeliveryStatusCloseRuleConfig { IsActive = true, IsClosingDeliveredStatus = true };
+            _terminal = TestTerminal.Start(_server, config);
+            // A queue entry that is not JSON makes the queue's duplicate check throw.
+            var cache = CacheDIController.Get<ICache>();
+            cache.Set("1", "not json", nameof(DeliveryCloseCachedQueue), DateTimeOffset.Now.AddDays(1));
+            _terminal.Run("pay 3");
+            _terminal.Run("delivery 3 Delivered");
+            cache.Remove("1", nameof(DeliveryCloseCachedQueue));
+
+            _terminal.Run("cook 3 CookingCompleted");
+
+            WaitForStatus(3, OrderStatus.Closed);
         }
 
         [Test]

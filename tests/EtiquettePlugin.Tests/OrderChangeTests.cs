@@ -34,7 +34,7 @@ namespace EtiquettePlugin.Tests
                 Assert.AreEqual(subscription, (Guid)updateOfCurrentRevision()["transactionId"]);
 
                 terminal.Run("pay 1");
-                updateOfCurrentRevision();
+                Assert.AreEqual(subscription, (Guid)updateOfCurrentRevision()["transactionId"]);
                 Assert.IsFalse(CacheRegionsLibrary.SubscriptionTablesCache.Contains(table));
 
                 terminal.Run("storno 1");

@@ -31,6 +31,7 @@ namespace EtiquettePlugin.Tests
             Assert.AreEqual(new[] { "Borscht", "Caesar salad", "Pancakes" }, products.Select(product => (string)product["Name"]).ToArray());
             Assert.AreEqual("Soups", (string)products[0]["Category"]["Name"]);
             Assert.AreEqual("Standard", (string)products[0]["Scale"]["DefaultSize"]["Name"]);
+            Assert.AreEqual("Standard", products[0].ToObject<EtiquetteSocketClients.Models.Product>().Scale.DefaultSize.Name);
         }
 
         [Test]

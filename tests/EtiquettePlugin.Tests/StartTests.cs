@@ -49,6 +49,28 @@ namespace EtiquettePlugin.Tests
     }
 
     [TestFixture, NonParallelizable]
+    public class ConnectTests
+    {
+        [Test]
+        public void AClientThatTimesOutConnectingLeavesNoSocketBehind()
+        {
+            var stopped = new EtiquetteServer();
+            stopped.Dispose();
+            using (var terminal = TestTerminal.Create(stopped))
+            {
+                PluginContext.SetHost(terminal, terminal, terminal, terminal);
+                Assert.Throws<System.TimeoutException>(() => EtiquetteSocketClients.EtiquetteDIController.Get<EtiquetteSocketClients.IEtiquetteSocketClient>());
+
+                using (var server = new EtiquetteServer(stopped.Port))
+                {
+                    System.Threading.Thread.Sleep(10000);
+                    Assert.IsFalse(server.Printed(line => line.StartsWith("connected ")));
+                }
+            }
+        }
+    }
+
+    [TestFixture, NonParallelizable]
     public class MenuButtonTests : StartedPluginFixture
     {
         private string Position(Resto.Front.Api.Data.Common.IEntity entity, System.Collections.Generic.IEnumerable<Resto.Front.Api.Data.Common.IEntity> listed)

@@ -24,10 +24,10 @@ namespace EtiquettePlugin.Tests
         private readonly Process _process;
         private readonly List<string> _lines = new List<string>();
 
-        public EtiquetteServer()
+        public EtiquetteServer(int port = 0)
         {
             var script = Path.Combine(TestTerminal.RepositoryRoot, "stubs", "etiquette-server", "server.js");
-            _process = Process.Start(new ProcessStartInfo("node", $"\"{script}\" 0")
+            _process = Process.Start(new ProcessStartInfo("node", $"\"{script}\" {port}")
             {
                 UseShellExecute = false,
                 RedirectStandardInput = true,
@@ -64,6 +64,11 @@ namespace EtiquettePlugin.Tests
             }
             lock (_lines) Assert.Fail("The server printed no matching line; it printed:\n" + string.Join("\n", _lines));
             return null;
+        }
+
+        public bool Printed(Func<string, bool> match)
+        {
+            lock (_lines) return _lines.Any(match);
         }
 
         /// <summary>Waits for the plug-in's api:call message of that method; the first argument is returned.</summary>

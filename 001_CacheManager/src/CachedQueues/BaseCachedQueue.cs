@@ -11,13 +11,22 @@ namespace CacheManager.CachedQueues
 
         private ICache Cache => CacheDIController.Get<ICache>();
 
-        public void Enqueue(T item)
+        private static readonly object KeyLock = new object();
+
+        private static long _lastKey;
+
+        public virtual void Enqueue(T item)
         {
             // Keys are the current local time in ticks, so ordering by the numeric key gives
-            // arrival order. Two items enqueued within the same tick share a key and the later one
-            // overwrites the earlier.
+            // arrival order. An item enqueued within the same clock step as the one before it
+            // gets the next tick, so it does not overwrite the earlier one.
             var dateTimeNow = DateTime.Now;
-            var dateTicks = dateTimeNow.Ticks.ToString();
+            string dateTicks;
+            lock (KeyLock)
+            {
+                _lastKey = Math.Max(dateTimeNow.Ticks, _lastKey + 1);
+                dateTicks = _lastKey.ToString();
+            }
             // Entries expire two days after enqueue, so items never dequeued disappear from the
             // queue silently.
             var dateTimeNowWith2Days = dateTimeNow.AddDays(2);

@@ -2,7 +2,7 @@ using CacheManager.CachedQueues.Models;
 
 namespace CacheManager.CachedQueues
 {
-    public class DeliveryCloseCachedQueue : BaseCachedQueue<DeliveryCloseData>, ICachedQueue<DeliveryCloseData>
+    public class DeliveryCloseCachedQueue : BaseCachedQueue<DeliveryCloseData>
     {
         /// <summary>
         /// The class name doubles as the cache region, so renaming the class orphans any items
@@ -11,10 +11,10 @@ namespace CacheManager.CachedQueues
         public override string ModuleName => nameof(DeliveryCloseCachedQueue);
 
         /// <summary>
-        /// This hides the base Enqueue; the class implements ICachedQueue again so calls through the
-        /// interface reach it too. Calls through the base type skip the duplicate check.
+        /// This overrides the base Enqueue, so calls through ICachedQueue or the base type make the
+        /// duplicate check too.
         /// </summary>
-        public void Enqueue(DeliveryCloseData value)
+        public override void Enqueue(DeliveryCloseData value)
         {
             // The duplicate check and the insert are separate steps, so two simultaneous calls can
             // both add the same order.

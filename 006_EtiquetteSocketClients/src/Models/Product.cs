@@ -151,7 +151,11 @@ namespace EtiquetteSocketClients.Models
     /// Весовая шкала.
     /// </summary>
     [JsonProperty("Scale")]
-    public ProductScale ProductScale { get; set; }
+    public ProductScale ProductScale
+    {
+      get => Scale as ProductScale;
+      set => Scale = value;
+    }
 
     /// <summary>
     /// Процент налога.

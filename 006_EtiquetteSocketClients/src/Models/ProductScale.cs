@@ -29,7 +29,7 @@ namespace EtiquetteSocketClients.Models
     /// Размер по умолчанию.
     /// </summary>
     [JsonProperty("DefaultSize")]
-    public IProductSize DefaultSizeObject
+    public ProductSize DefaultSizeObject
     {
       // A default size that is not a ProductSize reads back as null, even though DefaultSize holds
       // a value.
