@@ -1,155 +1,158 @@
-using CacheManager.Extensions;
-using LogManager;
-using Newtonsoft.Json;
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Runtime.Caching;
-
+using LogManager;
+using NinjectKernel;
+using Resto.Front.Api;
+using Newtonsoft.Json;
 
 namespace CacheManager
 {
     /// <summary>
-    /// Объект кэша для хранения любых объектов
+    /// Every operation builds a fresh FileCache over the plugin data directory, so no cache
+    /// instance or handle is held between calls.
     /// </summary>
-    /// <typeparam name="T">Тип объекта кэша</typeparam>
-    public class Cache<T> : ICache<T> where T : class
+    internal class Cache : ICache
     {
-        /// <summary>
-        /// Логер
-        /// </summary>
+        private const string CacheFolderName = "plugin-cache";
+
         private readonly ILogger Logger;
 
-        /// <summary>
-        /// Имя региона
-        /// </summary>
-        public string RegionName { get; internal set; }
+        private IPluginIntegrationService IntegrationService => PluginDIController.Get<IPluginIntegrationService>();
 
-        /// <summary>
-        /// Путь до папки
-        /// </summary>
-        public string FolderPath { get; internal set; }
-
-        /// <summary>
-        /// Интервал очистки
-        /// </summary>
-        public System.TimeSpan CleanInterval { get; internal set; }
-
-        /// <summary>
-        /// Настройки сериализации
-        /// </summary>
-        internal JsonSerializerSettings JsonSerializerSettings { get; set; }
-
-        /// <summary>
-        /// Файловый кэш
-        /// </summary>
-        private FileCache FileCahe => new FileCache(this.FolderPath, false, this.CleanInterval);
-
-        /// <summary>
-        /// Время сброса объекта
-        /// </summary>
-        private System.DateTimeOffset AbsoluteExpiration => System.DateTimeOffset.Now.Add(CleanInterval);
-
-        /// <summary>
-        /// Settings must be assigned by CacheBuilder after construction; until then RegionName,
-        /// FolderPath and the serializer settings are null.
-        /// </summary>
         public Cache()
         {
-            Logger = LogDIController.GetLogger(nameof(Cache<T>));
+            Logger = LogDIController.GetLogger(nameof(Cache));
         }
 
-        /// <summary>
-        /// Очищает кеш
-        /// </summary>
+        /// <inheritdoc />
         public void Clear()
         {
-            this.FileCahe.Flush(this.RegionName);
-            Logger.Info($"Cache call 'Clear' from '{this.RegionName}'");
+            var cache = GetFileCahe;
+            cache.Clear();
+
+            Logger.Info($"Call {nameof(Clear)}" +
+                        $"\n{nameof(FileCache.CacheDir)}:{cache.CacheDir}");
         }
 
-        /// <summary>
-        /// Удаляет значение по ключу
-        /// </summary>
-        /// <param name="key"></param>
-        public void Remove(string key)
+        /// <inheritdoc />
+        public void Clear(string region)
         {
-            this.FileCahe.Remove(key, this.RegionName);
-            Logger.Info($"Cache call 'Remove' key '{key}' from '{this.RegionName}'");
+            var cache = GetFileCahe;
+
+            cache.Flush(region);
+
+            Logger.Info($"Call {nameof(Clear)}" +
+                        $"\n{nameof(FileCache.CacheDir)}:{cache.CacheDir}");
         }
 
-        /// <summary>
-        /// Возвращает ключи
-        /// </summary>
-        /// <returns></returns>
-        public IEnumerable<string> GetKeys()
+        /// <inheritdoc />
+        public void Remove(string key, string region)
         {
-            return this.FileCahe.GetKeys(this.RegionName);
+            var cache = GetFileCahe;
+            cache.Remove(key, region);
+
+            Logger.Info($"Call {nameof(Remove)} with {nameof(key)}:{key} {nameof(region)}:{region}" +
+                        $"\n{nameof(FileCache.CacheDir)}:{cache.CacheDir}");
         }
 
-        /// <summary>
-        /// Возвращает все значения
-        /// </summary>
-        public IDictionary<string, T> GetAll()
+        public IEnumerable<string> GetKeys(string region)
         {
-            var keys = this.GetKeys();
+            var cache = GetFileCahe;
+            var keys = cache.GetKeys(region);
 
-            // Entries whose value is not a non-blank string are dropped before deserializing, so
-            // GetAll never holds blank JSON.
-            return this.FileCahe.GetValues(keys, this.RegionName)
-                    .WithoutNull()
-                    .ToDictionary(i => i.Key, i => i.Value.GetObject<T>(this.JsonSerializerSettings));
+            return keys;
         }
 
-        /// <summary>
-        /// Возвращает значение по ключу
-        /// </summary>
-        /// <param name="key"></param>
-        public T Get(string key)
+        /// <inheritdoc />
+        public IDictionary<string, string> GetAll(string region)
         {
-            // Each access opens a new FileCache over FolderPath, so every call reads the current
-            // state of the folder.
-            var jsonValue = FileCahe.Get(key, this.RegionName)?.ToString();
+            var keys = GetKeys(region);
+            // Values are read as strings; a stored value of another type becomes null in the
+            // result instead of throwing.
+            var res = GetFileCahe.GetValues(keys, region)
+                .ToDictionary(i => i.Key, i => i.Value as string);
 
-            // A missing or blank entry yields null rather than a deserialization error.
-            if (string.IsNullOrWhiteSpace(jsonValue))
+            return res;
+        }
+
+        public IDictionary<string, T> GetAll<T>(string region) where T : class
+        {
+            var keys = GetKeys(region);
+            // Each value is parsed as JSON, so a region holding a non-JSON string makes the whole
+            // call throw. An expired entry reads as null and is left out.
+            var res = GetFileCahe.GetValues(keys, region)
+                .Where(i => i.Value != null)
+                .ToDictionary(i => i.Key, i => JsonConvert.DeserializeObject<T>(i.Value as string));
+
+            return res;
+        }
+
+        /// <inheritdoc />
+        public string Get(string key, string region)
+        {
+            var fileCache = GetFileCahe;
+            var value = fileCache.Get(key, region);
+
+            // A missing key gives null rather than an exception.
+            return value?.ToString();
+        }
+
+        public T Get<T>(string key, string region) where T : class
+        {
+            var value = Get(key, region);
+            // Missing, empty or whitespace values give null without reaching the JSON parser.
+            if (string.IsNullOrWhiteSpace(value))
+            {
                 return null;
+            }
 
-            return jsonValue.GetObject<T>(this.JsonSerializerSettings);
+            return JsonConvert.DeserializeObject<T>(value);
         }
 
-        /// <summary>
-        /// Перезаписывает данные
-        /// </summary>
-        /// <param name="key"></param>
-        /// <param name="value"></param>
-        public void Set(string key, T value)
+        /// <inheritdoc />
+        public void Set(string key, string value, string region, DateTimeOffset absoluteExpiration)
         {
-            // Every Set restarts the expiry: the entry lives CleanInterval from the moment of
-            // writing, for example two days with the builder default.
-            this.FileCahe.Set(key, value.GetJson(this.JsonSerializerSettings), this.AbsoluteExpiration, this.RegionName);
-            // The value is serialized a second time just for the log line, so large values are
-            // logged in full.
-            Logger.Info($"Cache call 'Set' key '{key}' \nvalue: {value.GetJson(this.JsonSerializerSettings)}\nfrom '{this.RegionName}'");
+            var cache = GetFileCahe;
+            cache.Set(key, value, absoluteExpiration, region);
+
+            Logger.Info($"Call {nameof(Set)} with {nameof(key)}:{key} {nameof(region)}:{region} {nameof(absoluteExpiration)}:{absoluteExpiration}" +
+                        $"\n{nameof(value)}:{value}" +
+                        $"\n{nameof(FileCache.CacheDir)}:{cache.CacheDir}");
         }
 
-        /// <summary>
-        /// Проверка на наличие значения по ключу
-        /// </summary>
-        /// <param name="key"></param>
-        public bool Contains(string key)
+        public void Set<T>(string key, T value, string region, DateTimeOffset absoluteExpiration) where T : class
         {
-            return this.FileCahe.Contains(key, RegionName);
+            // The object is stored as its JSON text, so Get<T> and GetAll<T> can read it back.
+            Set(key, JsonConvert.SerializeObject(value), region, absoluteExpiration);
         }
 
-        /// <summary>
-        /// Проверка на наличие значения по фильтру
-        /// </summary>
-        public bool Contains(System.Func<T, bool> func)
+        /// <inheritdoc />
+        public bool Contains(string key, string region)
         {
-            // Loads and deserializes the whole region to test the filter, so cost grows with
-            // region size.
-            return GetAll().Select(item => item.Value)
-                            .Any(func);
+            var cache = GetFileCahe;
+            var result = cache.Contains(key, region);
+
+            return result;
+        }
+
+        private FileCache GetFileCahe
+        {
+            get
+            {
+                // The data directory comes from the integration service, resolved on each access,
+                // so the folder follows whatever path the host reports.
+                var cacheFolder = Path.Combine(IntegrationService.GetDataStorageDirectoryPath(), CacheFolderName);
+                var expireDate = TimeSpan.FromDays(2);
+
+                // The two-day span is the default policy for entries written without their own
+                // expiry; Set always passes an explicit absolute expiration.
+                var fileCache = new FileCache(cacheFolder, false, expireDate);
+
+                return fileCache;
+            }
         }
     }
 }

@@ -1,76 +1,30 @@
-using CacheManager.Extensions;
-using LogManager;
-using Newtonsoft.Json;
+using System;
 using System.Collections.Generic;
-using System.Runtime.Caching;
-using System.Timers;
 
 namespace CacheManager
 {
     /// <summary>
-    /// Typed view of one region in a file cache; values are stored as JSON strings.
+    /// Key-value storage split into regions; the generic overloads hold values as JSON text.
     /// </summary>
-    public interface ICache<T> where T : class
+    public interface ICache
     {
-        /// <summary>
-        /// Имя региона
-        /// </summary>
-        string RegionName { get; }
-
-        /// <summary>
-        /// Путь до папки
-        /// </summary>
-        string FolderPath { get; }
-
-        /// <summary>
-        /// Интервал очистки
-        /// </summary>
-        System.TimeSpan CleanInterval { get; }
-
-        /// <summary>
-        /// Возвращает все значения
-        /// </summary>
-        IDictionary<string, T> GetAll();
-
-        /// <summary>
-        /// Очищает кеш
-        /// </summary>
         void Clear();
+        void Clear(string region);
+        void Remove(string key, string region);
+
+        IEnumerable<string> GetKeys(string region);
+        IDictionary<string, string> GetAll(string region);
+        IDictionary<string, T> GetAll<T>(string region) where T : class;
+
+        string Get(string key, string region);
+        T Get<T>(string key, string region) where T : class;
 
         /// <summary>
-        /// Получить значение по ключу
+        /// The entry is removed after absoluteExpiration, regardless of reads.
         /// </summary>
-        /// <param name="key"></param>
-        T Get(string key);
+        void Set(string key, string value, string region, DateTimeOffset absoluteExpiration);
+        void Set<T>(string key, T value, string region, DateTimeOffset absoluteExpiration) where T : class;
 
-        /// <summary>
-        /// Проверка на наличие значения по ключу
-        /// </summary>
-        /// <param name="key"></param>
-        bool Contains(string key);
-
-        /// <summary>
-        /// Проверка на наличие значения по фильтру
-        /// </summary>
-        bool Contains(System.Func<T, bool> func);
-
-        /// <summary>
-        /// Удаляет значение по ключу
-        /// </summary>
-        /// <param name="key"></param>
-        void Remove(string key);
-
-        /// <summary>
-        /// Записать в кэш
-        /// </summary>
-        /// <param name="key"></param>
-        /// <param name="value"></param>
-        void Set(string key, T value);
-
-        /// <summary>
-        /// Возвращает ключи
-        /// </summary>
-        /// <returns></returns>
-        IEnumerable<string> GetKeys();
+        bool Contains(string key, string region);
     }
 }
