@@ -188,25 +188,25 @@ namespace CacheManager.CachedQueues.Tests
             {
                 // The tracked item goes in first, so Peek must return it despite the two later
                 // additions.
-                var testSevice = BaseCachedQueueTests.TestModel.GetRandom();
-                _testCachedQueue.Enqueue(testSevice);
+                var element = BaseCachedQueueTests.TestModel.GetRandom();
+                _testCachedQueue.Enqueue(element);
                 _testCachedQueue.Enqueue(BaseCachedQueueTests.TestModel.GetRandom());
                 _testCachedQueue.Enqueue(BaseCachedQueueTests.TestModel.GetRandom());
 
-                Assert.AreEqual(_testCachedQueue.Peek().TestId, testSevice.TestId);
+                Assert.AreEqual(_testCachedQueue.Peek().TestId, element.TestId);
             }
             [Test(Description = "Когда вызывается Dequeue, то вызов Peek отдает второй вошедший элемент")]
             public void WhenCalledDequeueThenNextCallPeekReturnSecondElement()
             {
                 // The tracked item is second. After one Dequeue it becomes the head, which shows
                 // that Peek follows removals.
-                var testSevice = BaseCachedQueueTests.TestModel.GetRandom();
+                var element = BaseCachedQueueTests.TestModel.GetRandom();
                 _testCachedQueue.Enqueue(BaseCachedQueueTests.TestModel.GetRandom());
-                _testCachedQueue.Enqueue(testSevice);
+                _testCachedQueue.Enqueue(element);
                 _testCachedQueue.Enqueue(BaseCachedQueueTests.TestModel.GetRandom());
 
                 _testCachedQueue.Dequeue();
-                Assert.AreEqual(_testCachedQueue.Peek().TestId, testSevice.TestId);
+                Assert.AreEqual(_testCachedQueue.Peek().TestId, element.TestId);
             }
 
             #endregion
@@ -253,33 +253,33 @@ namespace CacheManager.CachedQueues.Tests
             [Test(Description = "Когда очередь заполнена одним елементом, то Dequeue отдает этот элемент")]
             public void WhenQueueHaveOneThenDequeueReturnThisElement()
             {
-                var testSevice = BaseCachedQueueTests.TestModel.GetRandom();
-                _testCachedQueue.Enqueue(testSevice);
+                var element = BaseCachedQueueTests.TestModel.GetRandom();
+                _testCachedQueue.Enqueue(element);
 
-                Assert.AreEqual(_testCachedQueue.Dequeue().TestId, testSevice.TestId);
+                Assert.AreEqual(_testCachedQueue.Dequeue().TestId, element.TestId);
             }
             [Test(Description = "Когда очередь заполнена многими элементами, то Dequeue отдает первый вошедший элемент")]
             public void WhenQueueWithManyThenDequeueReturnFirstElement()
             {
-                var testSevice = BaseCachedQueueTests.TestModel.GetRandom();
-                _testCachedQueue.Enqueue(testSevice);
+                var element = BaseCachedQueueTests.TestModel.GetRandom();
+                _testCachedQueue.Enqueue(element);
                 _testCachedQueue.Enqueue(BaseCachedQueueTests.TestModel.GetRandom());
                 _testCachedQueue.Enqueue(BaseCachedQueueTests.TestModel.GetRandom());
 
-                Assert.AreEqual(_testCachedQueue.Dequeue().TestId, testSevice.TestId);
+                Assert.AreEqual(_testCachedQueue.Dequeue().TestId, element.TestId);
             }
             [Test(Description = "Когда вызывается Dequeue, то следующий вызов Dequeue отдает второй вошедший элемент")]
             public void WhenCalledDequeueThenNextCallDequeueReturnSecondElement()
             {
-                var testSevice = BaseCachedQueueTests.TestModel.GetRandom();
+                var element = BaseCachedQueueTests.TestModel.GetRandom();
                 // Same layout as the Peek case: dropping the head must promote the second item to
                 // the next Dequeue.
                 _testCachedQueue.Enqueue(BaseCachedQueueTests.TestModel.GetRandom());
-                _testCachedQueue.Enqueue(testSevice);
+                _testCachedQueue.Enqueue(element);
                 _testCachedQueue.Enqueue(BaseCachedQueueTests.TestModel.GetRandom());
 
                 _testCachedQueue.Dequeue();
-                Assert.AreEqual(_testCachedQueue.Dequeue().TestId, testSevice.TestId);
+                Assert.AreEqual(_testCachedQueue.Dequeue().TestId, element.TestId);
             }
 
             #endregion

@@ -55,11 +55,11 @@ namespace CacheManager
             if (cachedItems == null)
                 return null;
 
-            var firstItem = cachedItems.OrderBy(item => item.Index);
-            if (firstItem == null)
+            var orderedItems = cachedItems.OrderBy(item => item.Index);
+            if (orderedItems == null)
                 return null;
 
-            return firstItem.FirstOrDefault().Value;
+            return orderedItems.FirstOrDefault().Value;
         }
 
         /// <summary>

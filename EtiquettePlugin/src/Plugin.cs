@@ -143,9 +143,9 @@ namespace EtiquettePlugin
 			try
 			{
 				// The socket client is resolved on every click rather than once at start.
-				var sockeet = EtiquetteDIController.Get<IEtiquetteSocketClient>();
+				var socketClient = EtiquetteDIController.Get<IEtiquetteSocketClient>();
 				MessageInfo Message = new MessageInfo { Event = "api:call", Id = Guid.NewGuid(), Action = "IikoPlugin", Method = "getUpdateListOfTables", Args = new List<object> { }.AsReadOnly () };
-				sockeet.Send( "message", Message );
+				socketClient.Send( "message", Message );
 			}
 			catch ( Exception ex )
 			{
@@ -160,7 +160,7 @@ namespace EtiquettePlugin
 		{
 			try
 			{
-				var sockeet = EtiquetteDIController.Get<IEtiquetteSocketClient>();
+				var socketClient = EtiquetteDIController.Get<IEtiquetteSocketClient>();
 
 				// The filtered orders are materialized once, so the index returned by the chooser
 				// points into the same list the captions were built from.
@@ -199,7 +199,7 @@ namespace EtiquettePlugin
 					}.AsReadOnly()
 				};
 
-				sockeet.Send( "message", Message );
+				socketClient.Send( "message", Message );
 			}
 			catch ( Exception ex )
 			{
@@ -212,7 +212,7 @@ namespace EtiquettePlugin
 		{
 			try
 			{
-				var sockeet = EtiquetteDIController.Get<IEtiquetteSocketClient>();
+				var socketClient = EtiquetteDIController.Get<IEtiquetteSocketClient>();
 
 				ITerminalsGroup terminalsGroup = PluginContext.Operations.GetHostTerminalsGroup ();
 				// Only tables whose section belongs to the host terminal group are offered. A
@@ -222,12 +222,12 @@ namespace EtiquettePlugin
 
 				List<String> TableList = Tables.Select( item => "№" + item.Name ).ToList();
 
-				int IndexOrder = arg.ViewManager.ShowChooserPopup( "Выбор стола", TableList );
-				ITable Table = Tables[ IndexOrder ];
+				int IndexTable = arg.ViewManager.ShowChooserPopup( "Выбор стола", TableList );
+				ITable Table = Tables[ IndexTable ];
 
 				// Args are positional: the table id first, then a freshly generated Guid.
 				var Message = new MessageInfo { Event = "api:call", Id = Guid.NewGuid(), Action = "IikoPlugin", Method = "subscribeToTable", Args = new List<object> () { Table.Id, System.Guid.NewGuid() }.AsReadOnly() };
-				sockeet.Send( "message", Message );
+				socketClient.Send( "message", Message );
 			}
 			catch ( Exception ex )
 			{
@@ -240,7 +240,7 @@ namespace EtiquettePlugin
 		{
 			try
 			{
-				var sockeet = EtiquetteDIController.Get<IEtiquetteSocketClient>();
+				var socketClient = EtiquetteDIController.Get<IEtiquetteSocketClient>();
 
 				List<IOrder> Orders = PluginContext.Operations.GetOrders( false ).Where( item => item.Status == OrderStatus.New ).ToList();
 
@@ -250,7 +250,7 @@ namespace EtiquettePlugin
 				IOrder Order = Orders[ IndexOrder ];
 
 				var Message = new MessageInfo { Event = "api:call", Id = Guid.NewGuid(), Action = "IikoPlugin", Method = "orderBill", Args = new List<object> () { new { targetOrderId = Order.Id, showNotification = System.Guid.NewGuid(), userName = "STRING" } }.AsReadOnly() };
-				sockeet.Send( "message", Message );
+				socketClient.Send( "message", Message );
 			}
 			catch ( Exception ex )
 			{
@@ -263,7 +263,7 @@ namespace EtiquettePlugin
 		{
 			try
 			{
-				var sockeet = EtiquetteDIController.Get<IEtiquetteSocketClient>();
+				var socketClient = EtiquetteDIController.Get<IEtiquetteSocketClient>();
 
 				// Cancelling a bill only makes sense for orders already in Bill status, unlike the
 				// other buttons, which list New orders.
@@ -275,7 +275,7 @@ namespace EtiquettePlugin
 				IOrder Order = Orders[ IndexOrder ];
 
 				var Message = new MessageInfo { Event = "api:call", Id = Guid.NewGuid(), Action = "IikoPlugin", Method = "orderBillCancel", Args = new List<object> () { new { targetOrderId = Order.Id, showNotification = System.Guid.NewGuid(), userName = "STRING" } }.AsReadOnly() };
-				sockeet.Send( "message", Message );
+				socketClient.Send( "message", Message );
 			}
 			catch ( Exception ex )
 			{
@@ -288,7 +288,7 @@ namespace EtiquettePlugin
 		{
 			try
 			{
-				var sockeet = EtiquetteDIController.Get<IEtiquetteSocketClient>();
+				var socketClient = EtiquetteDIController.Get<IEtiquetteSocketClient>();
 
 				List<IOrder> Orders = PluginContext.Operations.GetOrders( false ).Where( item => item.Status == OrderStatus.New ).ToList();
 
@@ -304,7 +304,7 @@ namespace EtiquettePlugin
 
 				// Args are positional: the order id, the entered sum, then a fresh Guid.
 				var Message = new MessageInfo { Event = "api:call", Id = Guid.NewGuid(), Action = "IikoPlugin", Method = "addPrepay", Args = new List<object> () { Order.Id, Summ, System.Guid.NewGuid() }.AsReadOnly() };
-				sockeet.Send( "message", Message );
+				socketClient.Send( "message", Message );
 			}
 			catch ( Exception ex )
 			{
@@ -317,7 +317,7 @@ namespace EtiquettePlugin
 		{
 			try
 			{
-				var sockeet = EtiquetteDIController.Get<IEtiquetteSocketClient>();
+				var socketClient = EtiquetteDIController.Get<IEtiquetteSocketClient>();
 
 				List<IOrder> Orders = PluginContext.Operations.GetOrders( false ).Where( item => item.Status == OrderStatus.New ).ToList();
 
@@ -328,7 +328,7 @@ namespace EtiquettePlugin
 
 				// Args are positional: the order id, then a fresh Guid.
 				var Message = new MessageInfo { Event = "api:call", Id = Guid.NewGuid(), Action = "IikoPlugin", Method = "orderClose", Args = new List<object> () { Order.Id, System.Guid.NewGuid() }.AsReadOnly() };
-				sockeet.Send( "message", Message );
+				socketClient.Send( "message", Message );
 			}
 			catch ( Exception ex )
 			{

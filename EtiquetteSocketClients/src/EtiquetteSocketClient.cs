@@ -237,8 +237,8 @@ namespace EtiquetteSocketClients
     /// <summary>
     /// Отправить заказ.
     /// </summary>
-    /// <param name="order">Заказ в формате JSON.</param>
-    /// <param name="dateTime">Дата и время события.</param>
+    /// <param name="orderJson">Заказ в формате JSON.</param>
+    /// <param name="dateTimeOffset">Дата и время события.</param>
     /// <param name="transactionId">Id транзакции.</param>
     /// <param name="success">Результат выполнения операции.</param>
     /// <param name="error">Сообщение для отправки в интерфес.</param>

@@ -66,13 +66,13 @@ namespace EventHandler
 			{
 				// Throws if the order is on no subscribed table; the catch below then logs it and
 				// nothing is queued.
-				Guid tableId = GetSubscritionTable(order).Value;
+				Guid tableId = GetSubscriptionTable(order).Value;
 				// The order being closed is excluded by id because its status may not yet read as
 				// paid here.
 				var retainedOrders = OperationService.GetOrders(false, true)
 					.Where(item => item.Id != order.Id)
 					.Where(item => !item.IsBanquetOrder)	
-					.Where(itme => itme.Status != OrderStatus.Paid && itme.Status != OrderStatus.Deleted && !_closedOrderIds.Contains(itme.Id))
+					.Where(item => item.Status != OrderStatus.Paid && item.Status != OrderStatus.Deleted && !_closedOrderIds.Contains(item.Id))
 					.Where(item => item.Tables.Any(table => table.Id == tableId));
 
 				// Runs before the removal, so the closing order is queued with the table's
@@ -101,7 +101,7 @@ namespace EventHandler
 				// With no subscribed table or no cache entry, the transaction id falls back to
 				// Guid.Empty.
 				var transactionId = CacheRegionsLibrary
-					.SubscriptionTablesCache.Get(GetSubscritionTable(order)?.ToString())?.TransactionId ?? Guid.Empty;
+					.SubscriptionTablesCache.Get(GetSubscriptionTable(order)?.ToString())?.TransactionId ?? Guid.Empty;
 
 				EventHandler.Helpers.EtiquetteOrderUpdater.EtiquetteOrderUpdate(order, transactionId);
 			}
@@ -110,21 +110,21 @@ namespace EventHandler
 				Logger.Error(ex, ex.Message);
 			}
 		}
-		public Guid? GetSubscritionTable(IOrder order)
+		public Guid? GetSubscriptionTable(IOrder order)
 		{
 			try
 			{
 				// Every cache key is parsed as a Guid, so one unparsable key makes this return
 				// null for all orders.
-				var subscritionTablesIds = CacheRegionsLibrary.SubscriptionTablesCache.GetKeys()
+				var subscriptionTablesIds = CacheRegionsLibrary.SubscriptionTablesCache.GetKeys()
 					.Select(item => Guid.Parse(item));
 
-				var transactionTablesIds = order.Tables.Select(item => item.Id)
-					.Intersect(subscritionTablesIds);
+				var orderSubscriptionTablesIds = order.Tables.Select(item => item.Id)
+					.Intersect(subscriptionTablesIds);
 
 				// When an order spans several subscribed tables, the first match in the order's
 				// table list wins.
-				return transactionTablesIds.Any() ? transactionTablesIds.First() : (Guid?)null;
+				return orderSubscriptionTablesIds.Any() ? orderSubscriptionTablesIds.First() : (Guid?)null;
 			}
 			catch (Exception ex)
 			{
@@ -148,7 +148,7 @@ namespace EventHandler
 					.Select(e => e.Entity)
 					.Where(o => o.Status != OrderStatus.Paid && o.Status != OrderStatus.Deleted &&
 								!_closedOrderIds.Contains(o.Id))
-					.Where(o => GetSubscritionTable(o).HasValue)
+					.Where(o => GetSubscriptionTable(o).HasValue)
 					.Where(item => !item.IsBanquetOrder)
 					.Where(item => !IgnoredOrderIds.Any(ignoredItem => ignoredItem == item.Id))
 					.Subscribe(OrderChanged, OnError),
@@ -157,7 +157,7 @@ namespace EventHandler
 					.Select(e => e.Entity)
 					.Where(o => o.Status == OrderStatus.Paid && o.Status != OrderStatus.Deleted &&
 								!_closedOrderIds.Contains(o.Id))
-					.Where(o => GetSubscritionTable(o).HasValue)
+					.Where(o => GetSubscriptionTable(o).HasValue)
 					.Where(item => !item.IsBanquetOrder)
 					.Do(o => _closedOrderIds.Add(o.Id))
 					.Subscribe(OnOrderClosed, OnError),

@@ -93,7 +93,7 @@ namespace PluginKernel
         }
         #endregion
 
-        #region Selected but not Public methods
+        #region Non-public methods
 
         protected BaseWorker(string name, TimeSpan interval, bool isRunOnInitialization = false)
         {

@@ -21,7 +21,7 @@ namespace Workers
     /// </summary>
     public class DeliveryCloseWorker : BaseWorker
     {
-        private ICredentials Сredentials => OperationService.GetCredentials();
+        private ICredentials Credentials => OperationService.GetCredentials();
         private IOperationService OperationService => PluginDIController.Get<IOperationService>();
         private CacheManager.CachedQueues.ICachedQueue<DeliveryCloseData> DeliveryCloseCachedQueue => CacheDIController.Get<CacheManager.CachedQueues.ICachedQueue<DeliveryCloseData>>();
 
@@ -35,8 +35,8 @@ namespace Workers
 
         public override void Elapsed()
         {
-            var moneyCloseData = DeliveryCloseCachedQueue.Dequeue();
-            if (moneyCloseData == null) 
+            var deliveryCloseData = DeliveryCloseCachedQueue.Dequeue();
+            if (deliveryCloseData == null) 
             {
                 return;
             }
@@ -44,7 +44,7 @@ namespace Workers
 
             try
             {
-                deliveryOrder = OperationService.GetDeliveryOrderById(moneyCloseData.OrderId);
+                deliveryOrder = OperationService.GetDeliveryOrderById(deliveryCloseData.OrderId);
 
                 CloseOrder(deliveryOrder);
 
@@ -58,7 +58,7 @@ namespace Workers
             {
                 // A locked order is requeued, so it is retried on a later tick until the lock is
                 // released.
-                DeliveryCloseCachedQueue.Enqueue(moneyCloseData);
+                DeliveryCloseCachedQueue.Enqueue(deliveryCloseData);
                 Logger.Error(ex, $"Error accessing order {deliveryOrder?.Number}");
             }
             catch (PaymentActionFailedException ex)
@@ -71,7 +71,7 @@ namespace Workers
                 }
                 else
                 {
-                    DeliveryCloseCachedQueue.Enqueue(moneyCloseData);
+                    DeliveryCloseCachedQueue.Enqueue(deliveryCloseData);
                     Logger.Error(ex, $"{nameof(PaymentActionFailedException)}: Error with order payment {deliveryOrder?.Number}");
                 }
             }
