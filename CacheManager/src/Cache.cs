@@ -60,10 +60,7 @@ namespace CacheManager
 
         public IEnumerable<string> GetKeys(string region)
         {
-            var cache = GetFileCahe;
-            var keys = cache.GetKeys(region);
-
-            return keys;
+            return GetFileCahe.GetKeys(region);
         }
 
         /// <inheritdoc />
@@ -72,10 +69,8 @@ namespace CacheManager
             var keys = GetKeys(region);
             // Values are read as strings; a stored value of another type becomes null in the
             // result instead of throwing.
-            var res = GetFileCahe.GetValues(keys, region)
+            return GetFileCahe.GetValues(keys, region)
                 .ToDictionary(i => i.Key, i => i.Value as string);
-
-            return res;
         }
 
         public IDictionary<string, T> GetAll<T>(string region) where T : class
@@ -83,11 +78,9 @@ namespace CacheManager
             var keys = GetKeys(region);
             // Each value is parsed as JSON, so a region holding a non-JSON string makes the whole
             // call throw. An expired entry reads as null and is left out.
-            var res = GetFileCahe.GetValues(keys, region)
+            return GetFileCahe.GetValues(keys, region)
                 .Where(i => i.Value != null)
                 .ToDictionary(i => i.Key, i => JsonConvert.DeserializeObject<T>(i.Value as string));
-
-            return res;
         }
 
         /// <inheritdoc />
@@ -132,10 +125,7 @@ namespace CacheManager
         /// <inheritdoc />
         public bool Contains(string key, string region)
         {
-            var cache = GetFileCahe;
-            var result = cache.Contains(key, region);
-
-            return result;
+            return GetFileCahe.Contains(key, region);
         }
 
         private FileCache GetFileCahe
@@ -145,13 +135,11 @@ namespace CacheManager
                 // The data directory comes from the integration service, resolved on each access,
                 // so the folder follows whatever path the host reports.
                 var cacheFolder = Path.Combine(IntegrationService.GetDataStorageDirectoryPath(), CacheFolderName);
-                var expireDate = TimeSpan.FromDays(2);
+                var cleanInterval = TimeSpan.FromDays(2);
 
-                // The two-day span is the default policy for entries written without their own
-                // expiry; Set always passes an explicit absolute expiration.
-                var fileCache = new FileCache(cacheFolder, false, expireDate);
-
-                return fileCache;
+                // The two-day span is how often the cache clears out expired entries; each entry's
+                // own expiry is the absolute expiration that Set passes.
+                return new FileCache(cacheFolder, false, cleanInterval);
             }
         }
     }

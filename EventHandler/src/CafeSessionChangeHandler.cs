@@ -64,7 +64,7 @@ namespace EventHandler
             Logger = LogDIController.GetLogger("CafeSessionChangeHandler");
             // The config is resolved once here, so rule changes made after construction are not
             // seen by this instance.
-            PluginConfig = PluginConfig = ConfigDIController.Get<IPluginConfig>();
+            PluginConfig = ConfigDIController.Get<IPluginConfig>();
             #region Подписки на события
 
             // Every subscription is collected here so that a single Dispose call detaches the

@@ -63,7 +63,7 @@ namespace EventHandler
         {
             // The logger category is the class name, kept distinct from the other handlers.
             Logger = LogDIController.GetLogger("OrderChangeHandler");
-            PluginConfig = PluginConfig = ConfigDIController.Get<IPluginConfig>();
+            PluginConfig = ConfigDIController.Get<IPluginConfig>();
 
             #region Подписки на события
 

@@ -53,14 +53,14 @@ namespace EventHandler
         /// </summary>
         public TimeChangeHandler()
             : base(
-                  $"{nameof(TimeChangeHandler)}",
+                  nameof(TimeChangeHandler),
                   TimeSpan.FromSeconds(1),
                   true
             )
         {
             // The config is read once at construction, and the same snapshot serves all later
             // ticks.
-            PluginConfig = PluginConfig = ConfigDIController.Get<IPluginConfig>();
+            PluginConfig = ConfigDIController.Get<IPluginConfig>();
             // This seeds the last seen minute with the current one, so the first run fires only
             // after the next minute boundary, not at startup.
             _lastMinutes = DateTime.Now.Minute;

@@ -59,7 +59,6 @@ namespace Workers
 
                 EtiquetteSocketClient.SendOrder(orderJson: orderJson, dateTimeOffset: updateTime, transactionId: transactionId);
             }
-            return;
         }
     }
 }

@@ -24,7 +24,7 @@ namespace EventHandler.Extensions
         /// <summary>
         /// Связки логин/пароль кассира, под которым вошли в текущий сеанс
         /// </summary>
-        private static ICredentials Сredentials => OperationService.GetCredentials();
+        private static ICredentials Credentials => OperationService.GetCredentials();
 
         #region Функционал плагина
         
@@ -49,12 +49,10 @@ namespace EventHandler.Extensions
         {
             // This holds when no item is in any other status, and it is also true for an order
             // with no items.
-            var isFullCookingStarted = !deliveryOrder.Items.Any
+            return !deliveryOrder.Items.Any
             (
                 productitem => productitem.Status != OrderItemStatus.CookingStarted
             );
-            
-            return isFullCookingStarted;
         }
         
         /// <summary>
@@ -65,12 +63,10 @@ namespace EventHandler.Extensions
         public static bool IsFullCookingCompleted(this IDeliveryOrder deliveryOrder)
         {
             // All items must be CookingCompleted. It is true for an empty item list as well.
-            var isFullCookingCompleted = !deliveryOrder.Items.Any
+            return !deliveryOrder.Items.Any
             (
                 productitem => productitem.Status != OrderItemStatus.CookingCompleted
             );
-            
-            return isFullCookingCompleted;
         }
         
         /// <summary>
@@ -80,7 +76,7 @@ namespace EventHandler.Extensions
         public static void CloseAsCourierDelivery(this IDeliveryOrder deliveryOrder)
         {
             // Payment is processed first, with the credentials of the cashier currently logged in.
-            OperationService.PayOrder(Сredentials, deliveryOrder, null);
+            OperationService.PayOrder(Credentials, deliveryOrder, null);
             
             // The order is reloaded after payment so that the status check and the edit stubs use
             // its current state, not the stale instance.
@@ -100,7 +96,7 @@ namespace EventHandler.Extensions
             // in one session.
             editSession.SetDeliveryCloseTime(System.DateTime.Now, (IDeliveryOrderStub) deliveryOrder);
             
-            OperationService.SubmitChanges(Сredentials, editSession);
+            OperationService.SubmitChanges(Credentials, editSession);
         }
         
         /// <summary>
@@ -111,7 +107,7 @@ namespace EventHandler.Extensions
         {
             // Closing a pickup order only processes payment. No delivery status or times are
             // changed.
-            OperationService.PayOrder(Сredentials, deliveryOrder, null);
+            OperationService.PayOrder(Credentials, deliveryOrder, null);
         }
         #endregion
     }
