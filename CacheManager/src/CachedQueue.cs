@@ -15,10 +15,6 @@ namespace CacheManager
         /// </summary>
         private ICache<T> Cache { get; set; }
 
-        private static readonly object KeyLock = new object();
-
-        private static long _lastKey;
-
         public CachedQueue(ICache<T> cache)
         {
             this.Cache = cache;
@@ -33,8 +29,7 @@ namespace CacheManager
         {
             // Default key is the current local time in ticks; an item enqueued within the same
             // clock step as the one before it gets the next tick, so it does not overwrite it.
-            lock (KeyLock)
-                key ??= _lastKey = Math.Max(DateTime.Now.Ticks, _lastKey + 1);
+            key ??= QueueKeys.Next(DateTime.Now.Ticks);
 
             this.Cache.Set(key.ToString(), item);
         }

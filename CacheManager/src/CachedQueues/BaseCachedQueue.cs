@@ -11,22 +11,13 @@ namespace CacheManager.CachedQueues
 
         private ICache Cache => CacheDIController.Get<ICache>();
 
-        private static readonly object KeyLock = new object();
-
-        private static long _lastKey;
-
         public virtual void Enqueue(T item)
         {
             // Keys are the current local time in ticks, so ordering by the numeric key gives
             // arrival order. An item enqueued within the same clock step as the one before it
             // gets the next tick, so it does not overwrite the earlier one.
             var dateTimeNow = DateTime.Now;
-            string dateTicks;
-            lock (KeyLock)
-            {
-                _lastKey = Math.Max(dateTimeNow.Ticks, _lastKey + 1);
-                dateTicks = _lastKey.ToString();
-            }
+            var dateTicks = QueueKeys.Next(dateTimeNow.Ticks).ToString();
             // Entries expire two days after enqueue, so items never dequeued disappear from the
             // queue silently.
             var dateTimeNowWith2Days = dateTimeNow.AddDays(2);
